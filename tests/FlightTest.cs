@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts a new flight scene with the add-ons of the plugin, as the game's loader does,
+/// in the test output as its game folder, and reads what they log.
+/// </summary>
+public abstract class FlightTest : IDisposable
+{
+    protected readonly StringWriter log = new StringWriter();
+    protected readonly FlightScene scene;
+
+    protected FlightTest()
+    {
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
+        Console.SetOut(log);
+        scene = new FlightScene(new[] { typeof(newCamRot).Assembly }, "Kerbal");
+    }
+
+    protected void Run(params string[] commands)
+    {
+        foreach (var command in commands) scene.Command(command);
+    }
+
+    protected Vessel vessel => FlightGlobals.ActiveVessel;
+    protected Transform camera => Camera.main.transform;
+
+    /// <summary>The add-ons keep static state, as in the game: the free camera is handed back when the flight ends.</summary>
+    public void Dispose() => newCamRot.camFreeMode.RestoreCameraParent();
+}
