@@ -93,8 +93,10 @@ public class newCamRot : MonoBehaviour
             -1 * camFreeMode.ActiveFlightCamera.transform.right, _cameraY);
 
 
-        // The pivot is moved back onto the vessel after rotating, so the camera follows it.
+        // The pivot is moved back onto the vessel after rotating, so the camera follows it, and the
+        // camera stands CameraDistance from the pivot, along its view.
         camFreeMode.ActiveCameraPivot.transform.position = FlightGlobals.ActiveVessel.transform.position;
+        camFreeMode.ActiveFlightCamera.transform.position = camFreeMode.ActiveCameraPivot.transform.position - camFreeMode.ActiveFlightCamera.transform.forward * CameraDistance;
         camFreeMode.ActiveFlightCamera.transform.LookAt(camFreeMode.ActiveCameraPivot.transform.position,
             -1 * FlightGlobals.getGeeForceAtPosition(camFreeMode.ActiveFlightCamera.transform.position).normalized);
 

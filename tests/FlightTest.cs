@@ -26,8 +26,10 @@ public abstract class FlightTest : IDisposable
         foreach (var command in commands) scene.Command(command);
     }
 
+    protected int Logged(string text) => log.ToString().Split(text).Length - 1;
     protected Vessel vessel => FlightGlobals.ActiveVessel;
     protected Transform camera => Camera.main.transform;
+    protected Vector3 offset => camera.position - vessel.transform.position;
 
     /// <summary>The add-ons keep static state, as in the game: the free camera is handed back when the flight ends.</summary>
     public void Dispose() => newCamRot.camFreeMode.RestoreCameraParent();
