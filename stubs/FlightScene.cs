@@ -49,7 +49,7 @@ public class FlightScene
     }
 
     /// <summary>A new active vessel, upright where the active one is; the old one stays.</summary>
-    public Vessel Spawn(string name, bool eva)
+    public void Spawn(string name, bool eva)
     {
         var body = new GameObject(name);
         body.transform.position = FlightGlobals.ActiveVessel?.transform.position ?? new Vector3(0, home.Radius, 0);
@@ -63,7 +63,7 @@ public class FlightScene
             body.AddComponent<KerbalEVA>().part = vessel.rootPart;
             body.AddComponent<Rigidbody>().mass = 0.1f;
         }
-        return FlightGlobals.ActiveVessel = vessel;
+        FlightGlobals.ActiveVessel = vessel;
     }
 
     public void SetAltitude(double altitude) { FlightGlobals.ActiveVessel.transform.position = new Vector3(0, home.Radius + altitude, 0); }

@@ -10,8 +10,7 @@ public class KSPAddon : Attribute
 {
     public enum Startup { Flight }
     public readonly Startup startup;
-    public readonly bool once;
-    public KSPAddon(Startup startup, bool once) { this.startup = startup; this.once = once; }
+    public KSPAddon(Startup startup, bool once) { this.startup = startup; }
 }
 
 [AttributeUsage(AttributeTargets.Field)]
