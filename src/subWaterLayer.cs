@@ -126,7 +126,7 @@ public class subWaterLayer : MonoBehaviour
                 deepWaterModel.transform.position = FlightGlobals.ActiveVessel.transform.position;
                 if (enableFog == true)
                 {
-                    RenderSettings.fog = false;
+                    RenderSettings.fog = true;
                     RenderSettings.fogColor = Color.black;
                     RenderSettings.fogDensity = 0.005f;
                     RenderSettings.fogStartDistance = 300;

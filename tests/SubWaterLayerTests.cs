@@ -68,8 +68,8 @@ public class SubWaterLayerTests : FlightTest
     public void DeepWaterShowsTheDeepLayerAtTheVesselWithDeepFog()
     {
         Run("alt -600", "frames 2");
-        Assert.True(deep.activeSelf);
-        Assert.False(sub.activeSelf || RenderSettings.fog);
+        Assert.True(deep.activeSelf && RenderSettings.fog);
+        Assert.False(sub.activeSelf);
         Assert.Equal(0, Vector3.Distance(deep.transform.position, vessel.transform.position), 6);
         Assert.Equal(Color.black, RenderSettings.fogColor);
         Assert.Equal((0.005f, 300f, 400f), (RenderSettings.fogDensity, RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
