@@ -65,6 +65,9 @@ public class newWalkSwim : MonoBehaviour
                     resolveWalkAction();
                 }
 
+                // The presets below write the slider, so it is made here too when no swim made it.
+                if (affectSwimbuoy == null) affectSwimbuoy = this.gameObject.AddComponent<setSwimBuoy>();
+
                 // Shift cycles any value to 0.115, then 0.32, then back to 0.115. The exact float
                 // compare holds because the same literal was stored.
                 if ((Input.GetKeyUp(KeyCode.LeftShift)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy != 0.115f)
@@ -117,7 +120,8 @@ public class newWalkSwim : MonoBehaviour
                 {
 
                     // A 0.4 m ray straight down from the kerbal. The result is used by the next
-                    // Update.
+                    // Update. The first step can come before any Update has found the kerbal.
+                    if (affectKerbal == null) affectKerbal = FlightGlobals.ActiveVessel.GetComponentInChildren<KerbalEVA>();
                     if(Physics.Raycast(affectKerbal.transform.position, -affectKerbal.transform.up, 0.4f))
                     {
                         uWCheck = true;
@@ -163,8 +167,8 @@ public class newWalkSwim : MonoBehaviour
             {
             if (FlightGlobals.ActiveVessel.isEVA == true)
             {
-                // The slider module sits on this add-on's object and is created once.
-                // affectSwimbuoy is only assigned here.
+                // The slider module sits on this add-on's object and is created once, here or
+                // before the buoyancy keys in Update.
                 if(this.gameObject.GetComponent<setSwimBuoy>() == null)
                 {
                     this.gameObject.AddComponent<setSwimBuoy>();

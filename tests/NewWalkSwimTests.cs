@@ -46,14 +46,15 @@ public class NewWalkSwimTests : FlightTest
         Run("key " + key, "frames 1");
         Assert.Equal(1f, part.buoyancy);
 
-        Run("alt -5");
-        foreach (var expected in new[] { slow, fast, slow })
+        Run("alt -0.3", "key " + key, "frames 1", "alt -5");
+        Assert.Equal(slow, addOn.GetComponent<setSwimBuoy>().swimBuoySet);
+        foreach (var expected in new[] { fast, slow, fast })
         {
             Run("key " + key, "frames 1");
             Assert.Equal(expected, part.buoyancy);
             Assert.Equal(expected, addOn.GetComponent<setSwimBuoy>().swimBuoySet);
         }
-        Assert.Equal((2, 1), (Logged(slowMessage), Logged(fastMessage)));
+        Assert.Equal((2, 2), (Logged(slowMessage), Logged(fastMessage)));
     }
 
     [Fact]
