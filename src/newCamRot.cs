@@ -140,6 +140,12 @@ public class newCamRot : MonoBehaviour
         }
     }
 
+    public void OnDestroy()
+    {
+        // The camera state is static, so the free camera is handed back when the flight ends.
+        camFreeMode.RestoreCameraParent();
+    }
+
     #region Original Camera Manipulation
     /// <summary>
     /// Static state shared by every instance in the scene.
