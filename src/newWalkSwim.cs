@@ -17,8 +17,7 @@ public class newWalkSwim : MonoBehaviour
    public bool uWCheck = false;
    public float floatMod = 0.0f;
    /// <summary>
-   /// Only slowUp is read, as the walk threshold. The key handlers use their own literals, so
-   /// editing these fields leaves the presets unchanged.
+   /// Buoyancy presets of the Shift and Control keys; slowUp is also the walk threshold.
    /// </summary>
    public float slowUp = 0.115f;
    public float fastUp = 0.32f;
@@ -49,7 +48,7 @@ public class newWalkSwim : MonoBehaviour
                 {
                     if(affectKerbal.GetComponent<enableUWWalk>() == null)
                     {
-                        enableUWWalk enableWalk = affectKerbal.gameObject.AddComponent<enableUWWalk>();
+                        affectKerbal.gameObject.AddComponent<enableUWWalk>();
                     } 
                     resolveWalkAction();
                 }
@@ -69,39 +68,39 @@ public class newWalkSwim : MonoBehaviour
                 if (affectSwimbuoy == null) affectSwimbuoy = this.gameObject.AddComponent<setSwimBuoy>();
 
                 // Shift cycles any value to 0.115, then 0.32, then back to 0.115. The exact float
-                // compare holds because the same literal was stored.
-                if ((Input.GetKeyUp(KeyCode.LeftShift)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy != 0.115f)
+                // compare holds because the same field was stored.
+                if ((Input.GetKeyUp(KeyCode.LeftShift)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy != slowUp)
                 {
                     affectKerbal.GetComponent<Rigidbody>().AddForceAtPosition(transform.forward * 0.5f, affectKerbal.transform.position);
-                    affectKerbal.part.buoyancy = 0.115f;
-                    affectSwimbuoy.swimBuoySet = 0.115f;
+                    affectKerbal.part.buoyancy = slowUp;
+                    affectSwimbuoy.swimBuoySet = slowUp;
                     ScreenMessages.PostScreenMessage(new ScreenMessage("Up Slow " + affectKerbal.part.buoyancy, 4.0f, ScreenMessageStyle.UPPER_CENTER));
 
                 }
 
-                else if ((Input.GetKeyUp(KeyCode.LeftShift)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy == 0.115f)
+                else if ((Input.GetKeyUp(KeyCode.LeftShift)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy == slowUp)
                 {
                     affectKerbal.GetComponent<Rigidbody>().AddForceAtPosition(transform.forward * 0.5f, affectKerbal.transform.position);
-                    affectKerbal.part.buoyancy = 0.32f;
-                    affectSwimbuoy.swimBuoySet = 0.32f;
+                    affectKerbal.part.buoyancy = fastUp;
+                    affectSwimbuoy.swimBuoySet = fastUp;
                     ScreenMessages.PostScreenMessage(new ScreenMessage("Up Fast " + affectKerbal.part.buoyancy, 4.0f, ScreenMessageStyle.UPPER_CENTER));
                 }
 
                 // Control cycles any value to 0.08, then 0.035, then back to 0.08. Both sit under
                 // the 0.115 walk threshold, so only sinking presets let walk mode start.
-                if ((Input.GetKeyUp(KeyCode.LeftControl)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy != 0.08f)
+                if ((Input.GetKeyUp(KeyCode.LeftControl)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy != slowDwn)
                 {
                     affectKerbal.GetComponent<Rigidbody>().AddForceAtPosition(-transform.forward * 0.5f, affectKerbal.transform.position);
-                    affectKerbal.part.buoyancy = 0.08f;
-                    affectSwimbuoy.swimBuoySet = 0.08f;
+                    affectKerbal.part.buoyancy = slowDwn;
+                    affectSwimbuoy.swimBuoySet = slowDwn;
                     ScreenMessages.PostScreenMessage(new ScreenMessage("Down Slow " + affectKerbal.part.buoyancy, 4.0f, ScreenMessageStyle.UPPER_CENTER));
                 }
 
-                else if ((Input.GetKeyUp(KeyCode.LeftControl)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy == 0.08f)
+                else if ((Input.GetKeyUp(KeyCode.LeftControl)) && FlightGlobals.ActiveVessel.altitude < 0 && affectKerbal.part.buoyancy == slowDwn)
                 {
                    affectKerbal.GetComponent<Rigidbody>().AddForceAtPosition(-transform.forward * 0.5f, affectKerbal.transform.position);
-                   affectKerbal.part.buoyancy = 0.035f;
-                   affectSwimbuoy.swimBuoySet = 0.035f;
+                   affectKerbal.part.buoyancy = fastDwn;
+                   affectSwimbuoy.swimBuoySet = fastDwn;
                    ScreenMessages.PostScreenMessage(new ScreenMessage("Down Fast " + affectKerbal.part.buoyancy, 4.0f, ScreenMessageStyle.UPPER_CENTER));
                 }
            }
