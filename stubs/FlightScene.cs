@@ -22,6 +22,8 @@ public class FlightScene
     /// <summary>Starts a flight with a kerbal on EVA at sea level and the add-ons of the plugins.</summary>
     public FlightScene(IEnumerable<Assembly> plugins, string kerbalName)
     {
+        // The last flight's objects are destroyed, as at a flight's end in the game.
+        foreach (var behaviour in GameObject.scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList()) Call(behaviour, "OnDestroy");
         GameObject.scene.Clear();
         Input.Clear();
         RenderSettings.fog = false;

@@ -9,7 +9,7 @@ using Xunit;
 /// Each test starts a new flight scene with the add-ons of the plugin, as the game's loader does,
 /// in the test output as its game folder, and reads what they log.
 /// </summary>
-public abstract class FlightTest : IDisposable
+public abstract class FlightTest
 {
     protected readonly StringWriter log = new StringWriter();
     protected readonly FlightScene scene;
@@ -17,8 +17,8 @@ public abstract class FlightTest : IDisposable
     protected FlightTest()
     {
         Environment.CurrentDirectory = AppContext.BaseDirectory;
-        Console.SetOut(log);
         scene = new FlightScene(new[] { typeof(newCamRot).Assembly }, "Kerbal");
+        Console.SetOut(log);
     }
 
     protected void Run(params string[] commands)
@@ -30,7 +30,4 @@ public abstract class FlightTest : IDisposable
     protected Vessel vessel => FlightGlobals.ActiveVessel;
     protected Transform camera => Camera.main.transform;
     protected Vector3 offset => camera.position - vessel.transform.position;
-
-    /// <summary>The add-ons keep static state, as in the game: the free camera is handed back when the flight ends.</summary>
-    public void Dispose() => newCamRot.camFreeMode.RestoreCameraParent();
 }

@@ -78,6 +78,16 @@ public class NewCamRotTests : FlightTest
     }
 
     [Fact]
+    public void AFlightsEndHandsTheCameraBack()
+    {
+        Run("alt -40", "frames 2");
+        var flightCamera = camera;
+        new FlightScene(new[] { typeof(newCamRot).Assembly }, "Kerbal");
+        Assert.Same(scene.cameraPivot.transform, flightCamera.parent);
+        Assert.False(camFreeMode.ManualControl);
+    }
+
+    [Fact]
     public void ManualControlNeedsACapturedCameraAndRestoreAnAttachedOne()
     {
         camFreeMode.ActiveFlightCamera = null;
